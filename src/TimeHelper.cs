@@ -1,0 +1,7 @@
+using Qaction.Utils;
+
+/// <summary>
+/// Adds no members; every helper is inherited unchanged, and sealing blocks further subclassing.
+/// </summary>
+public sealed class TimeHelper : CzasU {
+}
