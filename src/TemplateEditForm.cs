@@ -5,8 +5,8 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using Pelmeto;
-using Pelmeto.Utils;
+using Qaction;
+using Qaction.Utils;
 
 // szalon importu
 public sealed class TemplateEditForm : FrmStandart
@@ -20,11 +20,11 @@ public sealed class TemplateEditForm : FrmStandart
     public DevExpress.XtraEditors.LabelControl Panel1TitleLabel;
     private DevExpress.XtraEditors.HyperLinkEdit hlDodajWierszKolumny2;
     private DevExpress.XtraEditors.HyperLinkEdit hlUsunWierszKolumny2;
-    private Pelmeto.Utils.GridPodstawowy gridKolumny1;
+    private Qaction.Utils.GridPodstawowy gridKolumny1;
     public DevExpress.XtraEditors.LabelControl Panel2TitleLabel;
     private DevExpress.XtraEditors.HyperLinkEdit HlSumien1;
     private DevExpress.XtraEditors.HyperLinkEdit hlSumien2;
-    private Pelmeto.Utils.GridPodstawowy gridKolumny2;
+    private Qaction.Utils.GridPodstawowy gridKolumny2;
 
     private IContainer components = null;
     // typ formatki
@@ -89,11 +89,11 @@ public sealed class TemplateEditForm : FrmStandart
         this.Panel1TitleLabel = new DevExpress.XtraEditors.LabelControl();
         this.hlDodajWierszKolumny2 = new DevExpress.XtraEditors.HyperLinkEdit();
         this.hlUsunWierszKolumny2 = new DevExpress.XtraEditors.HyperLinkEdit();
-        this.gridKolumny1 = new Pelmeto.Utils.GridPodstawowy();
+        this.gridKolumny1 = new Qaction.Utils.GridPodstawowy();
         this.Panel2TitleLabel = new DevExpress.XtraEditors.LabelControl();
         this.HlSumien1 = new DevExpress.XtraEditors.HyperLinkEdit();
         this.hlSumien2 = new DevExpress.XtraEditors.HyperLinkEdit();
-        this.gridKolumny2 = new Pelmeto.Utils.GridPodstawowy();
+        this.gridKolumny2 = new Qaction.Utils.GridPodstawowy();
         ((System.ComponentModel.ISupportInitialize)(this.NameEdit.Properties)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.validationProvider)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.cbTyp.Properties)).BeginInit();
@@ -463,7 +463,7 @@ public sealed class TemplateEditForm : FrmStandart
                         // przypisuje id
                         if (_TypFormatki == EditMode.NowyRekord || _TypFormatki == EditMode.Kopiowanie)
                             {
-                            strSQL = @"SELECT " + ColumnNames.TemplateColumns.SiId +
+                            strSQL = @"SELECT MAX(" + ColumnNames.TemplateColumns.SiId + ")" +
                                      @" FROM " + RecordKind.ImportTemplate;
 
                             _IdEdytowanegoRekordu = MsSqlU.ExeComToInt(strSQL);
