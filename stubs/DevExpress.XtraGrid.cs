@@ -149,6 +149,13 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             _table = table;
             Columns = new GridColumnCollection(table);
+            // shows the bound row's column errors at their cells
+            _table.CellFormatting += (sender, e) =>
+            {
+                if (e.RowIndex >= 0)
+                    _table[e.ColumnIndex, e.RowIndex].ErrorText =
+                        GetDataRow(e.RowIndex).GetColumnError(_table.Columns[e.ColumnIndex].DataPropertyName);
+            };
             _table.CellValueChanged += (sender, e) =>
             {
                 if (e.RowIndex < 0) return;
