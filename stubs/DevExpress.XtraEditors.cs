@@ -13,9 +13,9 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.Utils
 {
-    public enum HorzAlignment { Default, Near, Center, Far }
+    public enum HorzAlignment { Default, Far }
 
-    public enum DefaultBoolean { True, False, Default }
+    public enum DefaultBoolean { Default, False }
 
     public sealed class TextOptions
     {
@@ -55,8 +55,7 @@ namespace DevExpress.XtraEditors.Controls
 
     public sealed class EditorButton
     {
-        public EditorButton(ButtonPredefines kind) { Kind = kind; }
-        public ButtonPredefines Kind { get; }
+        public EditorButton(ButtonPredefines kind) { }
     }
 
     public sealed class ImageComboBoxItem
@@ -65,19 +64,15 @@ namespace DevExpress.XtraEditors.Controls
         {
             Description = description;
             Value = value;
-            ImageIndex = imageIndex;
         }
 
         public string Description { get; }
         public object Value { get; }
-        public int ImageIndex { get; }
         public override string ToString() { return Description; }
     }
 
     public sealed class OpenLinkEventArgs : EventArgs
     {
-        public OpenLinkEventArgs(object editValue) { EditValue = editValue; }
-        public object EditValue { get; }
     }
 
     public delegate void OpenLinkEventHandler(object sender, OpenLinkEventArgs e);
@@ -170,7 +165,7 @@ namespace DevExpress.XtraEditors
         protected override void OnLinkClicked(LinkLabelLinkClickedEventArgs e)
         {
             base.OnLinkClicked(e);
-            OpenLink?.Invoke(this, new OpenLinkEventArgs(EditValue));
+            OpenLink?.Invoke(this, new OpenLinkEventArgs());
         }
     }
 
@@ -231,7 +226,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
     {
         private readonly System.Collections.Generic.Dictionary<Control, ValidationRule> _rules =
             new System.Collections.Generic.Dictionary<Control, ValidationRule>();
-        private readonly ErrorProvider _errors = new ErrorProvider();
+        private readonly ErrorProvider _errors = new ErrorProvider { BlinkStyle = ErrorBlinkStyle.NeverBlink };
 
         public DXValidationProvider(IContainer container) { container.Add(this); }
 

@@ -118,14 +118,12 @@ namespace DevExpress.XtraGrid.Views.Base
 {
     public sealed class CellValueChangedEventArgs : EventArgs
     {
-        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value)
+        public CellValueChangedEventArgs(GridColumn column, object value)
         {
-            RowHandle = rowHandle;
             Column = column;
             Value = value;
         }
 
-        public int RowHandle { get; }
         public GridColumn Column { get; }
         public object Value { get; }
     }
@@ -161,7 +159,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 if (e.RowIndex < 0) return;
                 // an edit is posted to its row at once, as the grid does when the cell is left
                 ((DataRowView)_table.Rows[e.RowIndex].DataBoundItem).EndEdit();
-                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(e.RowIndex,
+                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(
                     Columns[_table.Columns[e.ColumnIndex].DataPropertyName], _table[e.ColumnIndex, e.RowIndex].Value));
             };
         }
@@ -179,7 +177,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             set { _table.CurrentCell = _table.Rows[value].Cells.Cast<DataGridViewCell>().First(c => c.Visible); }
         }
 
-        public DataRow GetDataRow(int rowHandle)
+        private DataRow GetDataRow(int rowHandle)
         {
             return ((DataRowView)_table.Rows[rowHandle].DataBoundItem).Row;
         }
