@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -18,7 +19,7 @@ public class TemplateEditFormTests
                 f.NameEdit.Text = name;
                 Ui.Choose(Ui.Find<ComboBox>(f, "cbTyp"), "Faktura zakupu");
                 DataGridView upper = Ui.Cells(f, "gvKolumny1"), lower = Ui.Cells(f, "gvKolumny2");
-                Ui.Type(upper, 0, Column, (first).ToString());
+                Ui.Type(upper, 0, Column, first.ToString());
                 Ui.Type(upper, 0, Row, "2");
                 Ui.Type(lower, 0, Column, (first + 1).ToString());
                 Ui.Type(lower, 1, Column, (first + 2).ToString());
@@ -192,6 +193,17 @@ public class TemplateEditFormTests
         return provider.GetInvalidControls().Select(c => c.Name).OrderBy(n => n).ToArray();
     }
 
+    // After a refused OK: the error at its cell, then the next change and OK again.
+    private static Ui.Step Refused(string grid, int row, string field, string error, Action<TemplateEditForm> change)
+    {
+        return Ui.On<TemplateEditForm>(f =>
+        {
+            Assert.Equal(error, Error(Ui.Cells(f, grid), row, field));
+            change(f);
+            Ui.Press(f, "OK");
+        });
+    }
+
     // The grids' rules: a row with no field, a field chosen twice, the same spreadsheet cell twice.
     [Fact]
     public void GridRowsAreRefused()
@@ -209,34 +221,13 @@ public class TemplateEditFormTests
                     Ui.Link(f, "gvKolumny1", "Dodaj");
                     Ui.Press(f, "OK");
                 }),
-                Ui.On<TemplateEditForm>(f =>
+                Refused("gvKolumny1", 1, Field, NoField, f => Ui.Type(Ui.Cells(f, "gvKolumny1"), 1, Field, "Symbol")),
+                Refused("gvKolumny1", 0, Field, Twice, f => Ui.Link(f, "gvKolumny2", "Dodaj")),
+                Refused("gvKolumny2", 2, Field, NoField, f => Ui.Type(Ui.Cells(f, "gvKolumny2"), 2, Field, "Symbol magazynu")),
+                Refused("gvKolumny2", 2, Field, Twice, f =>
                 {
-                    DataGridView upper = Ui.Cells(f, "gvKolumny1");
-                    Assert.Equal(NoField, Error(upper, 1, Field));
-                    Ui.Type(upper, 1, Field, "Symbol");
-                    Ui.Press(f, "OK");
-                }),
-                Ui.On<TemplateEditForm>(f =>
-                {
-                    DataGridView upper = Ui.Cells(f, "gvKolumny1");
-                    Assert.Equal(Twice, Error(upper, 0, Field));
-                    Ui.Link(f, "gvKolumny2", "Dodaj");
-                    Ui.Press(f, "OK");
-                }),
-                Ui.On<TemplateEditForm>(f =>
-                {
-                    DataGridView lower = Ui.Cells(f, "gvKolumny2");
-                    Assert.Equal(NoField, Error(lower, 2, Field));
-                    Ui.Type(lower, 2, Field, "Symbol magazynu");
-                    Ui.Press(f, "OK");
-                }),
-                Ui.On<TemplateEditForm>(f =>
-                {
-                    DataGridView lower = Ui.Cells(f, "gvKolumny2");
-                    Assert.Equal(Twice, Error(lower, 2, Field));
-                    Ui.Type(lower, 2, Field, "Nazwa towaru");
-                    Ui.Type(lower, 2, Column, "1");
-                    Ui.Press(f, "OK");
+                    Ui.Type(Ui.Cells(f, "gvKolumny2"), 2, Field, "Nazwa towaru");
+                    Ui.Type(Ui.Cells(f, "gvKolumny2"), 2, Column, "1");
                 }),
                 Ui.On<TemplateEditForm>(f =>
                 {
