@@ -49,10 +49,9 @@ internal static class Ui
             timer.Tick += (sender, e) =>
             {
                 Form top = Application.OpenForms.Cast<Form>().LastOrDefault();
-                if (queue.Count == 0 || top == null) return;
                 if (clock.Elapsed > TimeSpan.FromSeconds(30))
-                    fail(new TimeoutException("no form for the step"));
-                else if (queue.Peek().When(top))
+                    fail(new TimeoutException("the steps did not end with the forms closed"));
+                else if (queue.Count > 0 && top != null && queue.Peek().When(top))
                 {
                     Step step = queue.Dequeue();
                     top.BeginInvoke((Action)(() =>
