@@ -24,8 +24,7 @@ namespace Qaction.Utils
         public void ViewDeleteFocusedRow()
         {
             DataRow wiersz = MainView.GetFocusedDataRow();
-            if (wiersz != null)
-                wiersz.Table.Rows.Remove(wiersz);
+            wiersz.Table.Rows.Remove(wiersz);
         }
     }
 

@@ -61,8 +61,6 @@ namespace Qaction.Utils
         private static T Wykonaj<T>(string sql, object[] wartosci, Func<DbCommand, T> praca)
         {
             ConnectionStringSettings ustawienia = ConfigurationManager.ConnectionStrings[NazwaPolaczenia];
-            if (ustawienia == null)
-                throw new ConfigurationErrorsException("Brak połączenia '" + NazwaPolaczenia + "' w pliku konfiguracyjnym.");
             using (DbConnection polaczenie = DbProviderFactories.GetFactory(ustawienia.ProviderName).CreateConnection())
             {
                 polaczenie.ConnectionString = ustawienia.ConnectionString;
