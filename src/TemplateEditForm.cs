@@ -470,8 +470,10 @@ public sealed class TemplateEditForm : FrmStandart
                             }
 
                         // zapisuje zawartość grida
-                        ZapiszKolumny(gridKolumny1, GridKind.ImportKolumny);
-                        ZapiszKolumny(gridKolumny2, GridKind.ImportWiersze);
+                        bool z1 = ZapiszKolumny(gridKolumny1, GridKind.ImportKolumny);
+                        bool z2 = ZapiszKolumny(gridKolumny2, GridKind.ImportWiersze);
+
+                        e.Cancel = !z1 || !z2;
                         }
                     }
                 }
@@ -484,7 +486,7 @@ public sealed class TemplateEditForm : FrmStandart
         }
 
     // zapisuje zawartość grida
-    private void ZapiszKolumny(GridPodstawowy grid, GridKind idDzialu)
+    private bool ZapiszKolumny(GridPodstawowy grid, GridKind idDzialu)
         {
         try
             {
@@ -501,7 +503,7 @@ public sealed class TemplateEditForm : FrmStandart
 
             strSQL += " ) ";
 
-            MsSqlU.ExeCom(strSQL);
+            if (!MsSqlU.ExeCom(strSQL)) return false;
 
             // aktualizuje
             foreach (DataRow dr in ((DataTable) grid.DataSource).Rows)
@@ -513,7 +515,7 @@ public sealed class TemplateEditForm : FrmStandart
                                        (" + ColumnNames.ItemColumns.SiiIdSzablonu + @", " + ColumnNames.ItemColumns.SiiIdDzialu + @", " + ColumnNames.ItemColumns.SiiIdPola + @", " + ColumnNames.ItemColumns.SiiCol1 + @", " + ColumnNames.ItemColumns.SiiRow1 + @")
                                        VALUES (" + _IdEdytowanegoRekordu + @", " + (int) idDzialu + @", " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] + @", " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1)] + @", " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)] + @")";
 
-                    MsSqlU.ExeCom(strSQL);
+                    if (!MsSqlU.ExeCom(strSQL)) return false;
                     }
                 else
                     {
@@ -524,13 +526,15 @@ public sealed class TemplateEditForm : FrmStandart
                                             " + ColumnNames.ItemColumns.SiiRow1 + @" = " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)] + @"
                                        WHERE " + ColumnNames.ItemColumns.SiiId + @" = " + dr[("Id")];
 
-                    MsSqlU.ExeCom(strSQL);
+                    if (!MsSqlU.ExeCom(strSQL)) return false;
                     }
                 }
+            return true;
             }
         catch (Exception ex)
             {
             MsgU.ErrorStandart(ex.Message);
+            return false;
             }
         }
 
@@ -559,10 +563,10 @@ public sealed class TemplateEditForm : FrmStandart
             if (drCenaZ.Length > 0)
                 {
                 DataRow[] drNazwa = dt.Select(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola) + "=" + 30);
-                if (drNazwa.Length > 0)
+                if (drNazwa.Length == 0)
                     {
+                    valid = false;
                     drCenaZ[0].SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola), "Jeżeli występuje kolumna Cena zakupu to musi być kolumna nazwa towaru.");
-                    drNazwa[0].SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola), "Jeżeli występuje kolumna Cena zakupu to musi być kolumna nazwa towaru.");
                     }
                 }
             }

@@ -71,21 +71,34 @@ public class TemplateEditFormTests
         Ui.FreshDatabase();
         CreateNew("Hurtownia A", 1);
 
+        // A purchase price needs the goods' name; a row that fails to save keeps the form open.
+        string caption = null;
         using (Form form = Program.CreateForm(new[] { "edit", "1" }))
-            Ui.Run(form, Ui.On<TemplateEditForm>(f =>
-            {
-                Assert.Equal("Hurtownia A", f.NameEdit.Text);
-                Assert.Equal("Faktura zakupu", Ui.Find<ComboBox>(f, "cbTyp").Text);
-                DataGridView upper = Ui.Cells(f, "gvKolumny1"), lower = Ui.Cells(f, "gvKolumny2");
-                Assert.Equal("Symbol:1:2", Shown(upper));
-                Assert.Equal("Symbol towaru:2:5, Symbol magazynu:3:5", Shown(lower));
-                f.NameEdit.Text = "Hurtownia C";
-                Ui.Type(upper, 0, Column, "7");
-                Ui.Link(f, "gvKolumny2", "Dodaj");
-                Ui.Type(lower, 2, Field, "Nazwa towaru");
-                Ui.Type(lower, 2, Column, "9");
-                Ui.Press(f, "OK");
-            }));
+            Ui.Run(form,
+                Ui.On<TemplateEditForm>(f =>
+                {
+                    Assert.Equal("Hurtownia A", f.NameEdit.Text);
+                    Assert.Equal("Faktura zakupu", Ui.Find<ComboBox>(f, "cbTyp").Text);
+                    DataGridView upper = Ui.Cells(f, "gvKolumny1"), lower = Ui.Cells(f, "gvKolumny2");
+                    Assert.Equal("Symbol:1:2", Shown(upper));
+                    Assert.Equal("Symbol towaru:2:5, Symbol magazynu:3:5", Shown(lower));
+                    f.NameEdit.Text = "Hurtownia C";
+                    Ui.Type(upper, 0, Column, "7");
+                    ((DataRowView)upper.Rows[0].DataBoundItem).Row[Row] = DBNull.Value; // a cleared cell
+                    Ui.Link(f, "gvKolumny2", "Dodaj");
+                    Ui.Type(lower, 2, Field, "Cena zakupu");
+                    Ui.Type(lower, 2, Column, "9");
+                    Ui.Press(f, "OK");
+                }),
+                Refused("gvKolumny2", 2, Field, "Jeżeli występuje kolumna Cena zakupu to musi być kolumna nazwa towaru.",
+                    f => Ui.Type(Ui.Cells(f, "gvKolumny2"), 2, Field, "Nazwa towaru")),
+                Ui.MessageBox(c => caption = c),
+                Ui.On<TemplateEditForm>(f =>
+                {
+                    Ui.Type(Ui.Cells(f, "gvKolumny1"), 0, Row, "2");
+                    Ui.Press(f, "OK");
+                }));
+        Assert.Equal("Błąd", caption);
         Assert.Equal("1:Hurtownia C:1", Templates());
         Assert.Equal("0:1:7:2 1:5:2:5 1:2:3:5 1:30:9:5", Items(1));
 
