@@ -18,12 +18,12 @@ public sealed class TemplateEditForm : FrmStandart
     private DevExpress.XtraEditors.ImageComboBoxEdit cbTyp;
     private DevExpress.XtraEditors.SplitContainerControl splitContainerControl2;
     public DevExpress.XtraEditors.LabelControl Panel1TitleLabel;
-    private DevExpress.XtraEditors.HyperLinkEdit hlDodajWierszKolumny2;
-    private DevExpress.XtraEditors.HyperLinkEdit hlUsunWierszKolumny2;
+    private DevExpress.XtraEditors.HyperLinkEdit hlUsunWierszKolumny1;
+    private DevExpress.XtraEditors.HyperLinkEdit hlDodajWierszKolumny1;
     private Qaction.Utils.GridPodstawowy gridKolumny1;
     public DevExpress.XtraEditors.LabelControl Panel2TitleLabel;
-    private DevExpress.XtraEditors.HyperLinkEdit HlSumien1;
-    private DevExpress.XtraEditors.HyperLinkEdit hlSumien2;
+    private DevExpress.XtraEditors.HyperLinkEdit hlUsunWierszKolumny2;
+    private DevExpress.XtraEditors.HyperLinkEdit hlDodajWierszKolumny2;
     private Qaction.Utils.GridPodstawowy gridKolumny2;
 
     private IContainer components = null;
@@ -87,23 +87,23 @@ public sealed class TemplateEditForm : FrmStandart
         this.cbTyp = new DevExpress.XtraEditors.ImageComboBoxEdit();
         this.splitContainerControl2 = new DevExpress.XtraEditors.SplitContainerControl();
         this.Panel1TitleLabel = new DevExpress.XtraEditors.LabelControl();
-        this.hlDodajWierszKolumny2 = new DevExpress.XtraEditors.HyperLinkEdit();
-        this.hlUsunWierszKolumny2 = new DevExpress.XtraEditors.HyperLinkEdit();
+        this.hlUsunWierszKolumny1 = new DevExpress.XtraEditors.HyperLinkEdit();
+        this.hlDodajWierszKolumny1 = new DevExpress.XtraEditors.HyperLinkEdit();
         this.gridKolumny1 = new Qaction.Utils.GridPodstawowy();
         this.Panel2TitleLabel = new DevExpress.XtraEditors.LabelControl();
-        this.HlSumien1 = new DevExpress.XtraEditors.HyperLinkEdit();
-        this.hlSumien2 = new DevExpress.XtraEditors.HyperLinkEdit();
+        this.hlUsunWierszKolumny2 = new DevExpress.XtraEditors.HyperLinkEdit();
+        this.hlDodajWierszKolumny2 = new DevExpress.XtraEditors.HyperLinkEdit();
         this.gridKolumny2 = new Qaction.Utils.GridPodstawowy();
         ((System.ComponentModel.ISupportInitialize)(this.NameEdit.Properties)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.validationProvider)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.cbTyp.Properties)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.splitContainerControl2)).BeginInit();
         this.splitContainerControl2.SuspendLayout();
-        ((System.ComponentModel.ISupportInitialize)(this.hlDodajWierszKolumny2.Properties)).BeginInit();
-        ((System.ComponentModel.ISupportInitialize)(this.hlUsunWierszKolumny2.Properties)).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlUsunWierszKolumny1.Properties)).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlDodajWierszKolumny1.Properties)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.gridKolumny1)).BeginInit();
-        ((System.ComponentModel.ISupportInitialize)(this.HlSumien1.Properties)).BeginInit();
-        ((System.ComponentModel.ISupportInitialize)(this.hlSumien2.Properties)).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlUsunWierszKolumny2.Properties)).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlDodajWierszKolumny2.Properties)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.gridKolumny2)).BeginInit();
         this.SuspendLayout();
         // 
@@ -171,16 +171,16 @@ public sealed class TemplateEditForm : FrmStandart
         // splitContainerControl2.Panel1
         // 
         this.splitContainerControl2.Panel1.Controls.Add(this.Panel1TitleLabel);
-        this.splitContainerControl2.Panel1.Controls.Add(this.hlDodajWierszKolumny2);
-        this.splitContainerControl2.Panel1.Controls.Add(this.hlUsunWierszKolumny2);
+        this.splitContainerControl2.Panel1.Controls.Add(this.hlUsunWierszKolumny1);
+        this.splitContainerControl2.Panel1.Controls.Add(this.hlDodajWierszKolumny1);
         this.splitContainerControl2.Panel1.Controls.Add(this.gridKolumny1);
         this.splitContainerControl2.Panel1.Text = "Panel1";
         // 
         // splitContainerControl2.Panel2
         // 
         this.splitContainerControl2.Panel2.Controls.Add(this.Panel2TitleLabel);
-        this.splitContainerControl2.Panel2.Controls.Add(this.HlSumien1);
-        this.splitContainerControl2.Panel2.Controls.Add(this.hlSumien2);
+        this.splitContainerControl2.Panel2.Controls.Add(this.hlUsunWierszKolumny2);
+        this.splitContainerControl2.Panel2.Controls.Add(this.hlDodajWierszKolumny2);
         this.splitContainerControl2.Panel2.Controls.Add(this.gridKolumny2);
         this.splitContainerControl2.Panel2.Text = "Panel2";
         this.splitContainerControl2.Size = new System.Drawing.Size(518, 409);
@@ -200,27 +200,27 @@ public sealed class TemplateEditForm : FrmStandart
         // 
         // hlDodajWierszKolumny2
         // 
-        this.hlDodajWierszKolumny2.EditValue = "Usuń";
-        this.hlDodajWierszKolumny2.Location = new System.Drawing.Point(280, 3);
-        this.hlDodajWierszKolumny2.Name = "hlDodajWierszKolumny2";
-        this.hlDodajWierszKolumny2.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
-        this.hlDodajWierszKolumny2.Properties.Appearance.Options.UseBackColor = true;
-        this.hlDodajWierszKolumny2.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
-        this.hlDodajWierszKolumny2.Size = new System.Drawing.Size(30, 18);
-        this.hlDodajWierszKolumny2.TabIndex = 790;
-        this.hlDodajWierszKolumny2.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.hlUsunWierszKolumny2_OpenLink);
+        this.hlUsunWierszKolumny1.EditValue = "Usuń";
+        this.hlUsunWierszKolumny1.Location = new System.Drawing.Point(280, 3);
+        this.hlUsunWierszKolumny1.Name = "hlDodajWierszKolumny2";
+        this.hlUsunWierszKolumny1.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
+        this.hlUsunWierszKolumny1.Properties.Appearance.Options.UseBackColor = true;
+        this.hlUsunWierszKolumny1.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
+        this.hlUsunWierszKolumny1.Size = new System.Drawing.Size(30, 18);
+        this.hlUsunWierszKolumny1.TabIndex = 790;
+        this.hlUsunWierszKolumny1.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.hlUsunWierszKolumny1_OpenLink);
         // 
         // hlUsunWierszKolumny2
         // 
-        this.hlUsunWierszKolumny2.EditValue = "Dodaj";
-        this.hlUsunWierszKolumny2.Location = new System.Drawing.Point(240, 3);
-        this.hlUsunWierszKolumny2.Name = "hlUsunWierszKolumny2";
-        this.hlUsunWierszKolumny2.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
-        this.hlUsunWierszKolumny2.Properties.Appearance.Options.UseBackColor = true;
-        this.hlUsunWierszKolumny2.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
-        this.hlUsunWierszKolumny2.Size = new System.Drawing.Size(34, 18);
-        this.hlUsunWierszKolumny2.TabIndex = 789;
-        this.hlUsunWierszKolumny2.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.HyperLinkEdit1OpenLink);
+        this.hlDodajWierszKolumny1.EditValue = "Dodaj";
+        this.hlDodajWierszKolumny1.Location = new System.Drawing.Point(240, 3);
+        this.hlDodajWierszKolumny1.Name = "hlUsunWierszKolumny2";
+        this.hlDodajWierszKolumny1.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
+        this.hlDodajWierszKolumny1.Properties.Appearance.Options.UseBackColor = true;
+        this.hlDodajWierszKolumny1.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
+        this.hlDodajWierszKolumny1.Size = new System.Drawing.Size(34, 18);
+        this.hlDodajWierszKolumny1.TabIndex = 789;
+        this.hlDodajWierszKolumny1.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.hlDodajWierszKolumny1_OpenLink);
         // 
         // gvKolumny1
         // 
@@ -244,27 +244,27 @@ public sealed class TemplateEditForm : FrmStandart
         // 
         // HlSumien1
         // 
-        this.HlSumien1.EditValue = "Usuń";
-        this.HlSumien1.Location = new System.Drawing.Point(280, 2);
-        this.HlSumien1.Name = "HlSumien1";
-        this.HlSumien1.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
-        this.HlSumien1.Properties.Appearance.Options.UseBackColor = true;
-        this.HlSumien1.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
-        this.HlSumien1.Size = new System.Drawing.Size(30, 18);
-        this.HlSumien1.TabIndex = 792;
-        this.HlSumien1.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.hlSumien2_OpenLink);
+        this.hlUsunWierszKolumny2.EditValue = "Usuń";
+        this.hlUsunWierszKolumny2.Location = new System.Drawing.Point(280, 2);
+        this.hlUsunWierszKolumny2.Name = "HlSumien1";
+        this.hlUsunWierszKolumny2.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
+        this.hlUsunWierszKolumny2.Properties.Appearance.Options.UseBackColor = true;
+        this.hlUsunWierszKolumny2.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
+        this.hlUsunWierszKolumny2.Size = new System.Drawing.Size(30, 18);
+        this.hlUsunWierszKolumny2.TabIndex = 792;
+        this.hlUsunWierszKolumny2.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.hlUsunWierszKolumny2_OpenLink);
         // 
         // hlSumien2
         // 
-        this.hlSumien2.EditValue = "Dodaj";
-        this.hlSumien2.Location = new System.Drawing.Point(240, 2);
-        this.hlSumien2.Name = "hlSumien2";
-        this.hlSumien2.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
-        this.hlSumien2.Properties.Appearance.Options.UseBackColor = true;
-        this.hlSumien2.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
-        this.hlSumien2.Size = new System.Drawing.Size(34, 18);
-        this.hlSumien2.TabIndex = 791;
-        this.hlSumien2.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.HlSumien1OpenLink);
+        this.hlDodajWierszKolumny2.EditValue = "Dodaj";
+        this.hlDodajWierszKolumny2.Location = new System.Drawing.Point(240, 2);
+        this.hlDodajWierszKolumny2.Name = "hlSumien2";
+        this.hlDodajWierszKolumny2.Properties.Appearance.BackColor = System.Drawing.Color.Transparent;
+        this.hlDodajWierszKolumny2.Properties.Appearance.Options.UseBackColor = true;
+        this.hlDodajWierszKolumny2.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
+        this.hlDodajWierszKolumny2.Size = new System.Drawing.Size(34, 18);
+        this.hlDodajWierszKolumny2.TabIndex = 791;
+        this.hlDodajWierszKolumny2.OpenLink += new DevExpress.XtraEditors.Controls.OpenLinkEventHandler(this.hlDodajWierszKolumny2_OpenLink);
         // 
         // gvKolumny2
         // 
@@ -305,11 +305,11 @@ public sealed class TemplateEditForm : FrmStandart
         ((System.ComponentModel.ISupportInitialize)(this.cbTyp.Properties)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.splitContainerControl2)).EndInit();
         this.splitContainerControl2.ResumeLayout(false);
-        ((System.ComponentModel.ISupportInitialize)(this.hlDodajWierszKolumny2.Properties)).EndInit();
-        ((System.ComponentModel.ISupportInitialize)(this.hlUsunWierszKolumny2.Properties)).EndInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlUsunWierszKolumny1.Properties)).EndInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlDodajWierszKolumny1.Properties)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.gridKolumny1)).EndInit();
-        ((System.ComponentModel.ISupportInitialize)(this.HlSumien1.Properties)).EndInit();
-        ((System.ComponentModel.ISupportInitialize)(this.hlSumien2.Properties)).EndInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlUsunWierszKolumny2.Properties)).EndInit();
+        ((System.ComponentModel.ISupportInitialize)(this.hlDodajWierszKolumny2.Properties)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.gridKolumny2)).EndInit();
         this.ResumeLayout(false);
 
@@ -666,7 +666,7 @@ public sealed class TemplateEditForm : FrmStandart
 
 
     // dodaj wiersz 1
-    private void HyperLinkEdit1OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
+    private void hlDodajWierszKolumny1_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
         try
             {
@@ -679,7 +679,7 @@ public sealed class TemplateEditForm : FrmStandart
         }
 
     // usuwam wiersz 1
-    private void hlUsunWierszKolumny2_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
+    private void hlUsunWierszKolumny1_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
         try
             {
@@ -697,7 +697,7 @@ public sealed class TemplateEditForm : FrmStandart
         }
 
     // dodaje wiersz 2
-    private void HlSumien1OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
+    private void hlDodajWierszKolumny2_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
         try
             {
@@ -715,7 +715,7 @@ public sealed class TemplateEditForm : FrmStandart
         }
 
     // usuawm wiersz 2
-    private void hlSumien2_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
+    private void hlUsunWierszKolumny2_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
         try
             {
