@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The column names the SQL uses, one nested enum a table; oe gives the name the grids' tables use.
+/// The column names the SQL uses, one nested enum a table; Name gives the name the grids' tables use.
 /// </summary>
 public static class ColumnNames
 {
@@ -11,7 +11,7 @@ public static class ColumnNames
 
     public enum ItemColumns { SiiId, SiiIdSzablonu, SiiIdDzialu, SiiIdPola, SiiCol1, SiiRow1 }
 
-    public static string oe(Enum kolumna)
+    public static string Name(Enum kolumna)
     {
         return kolumna.ToString();
     }

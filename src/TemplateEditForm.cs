@@ -55,7 +55,7 @@ public sealed class TemplateEditForm : FrmStandart
 
         // zasilam combo itemami
         foreach (DocumentType eTyp in Enum.GetValues(typeof (DocumentType)))
-            cbTyp.Properties.Items.Add(new DevExpress.XtraEditors.Controls.ImageComboBoxItem(EnumHelper.cj(eTyp), (int) eTyp, -1));
+            cbTyp.Properties.Items.Add(new DevExpress.XtraEditors.Controls.ImageComboBoxItem(EnumHelper.Opis(eTyp), (int) eTyp, -1));
         cbTyp.EditValue = 0;
         }
 
@@ -319,12 +319,12 @@ public sealed class TemplateEditForm : FrmStandart
         {
         try
             {
-            if (e.Column.FieldName.Equals(ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)))
+            if (e.Column.FieldName.Equals(ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)))
                 {
                 foreach (DataRow dr in ((DataTable) gridKolumny2.DataSource).Rows)
                     {
-                    if (!dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)].Equals(e.Value))
-                        dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)] = e.Value;
+                    if (!dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)].Equals(e.Value))
+                        dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)] = e.Value;
                     }
                 }
             }
@@ -348,10 +348,10 @@ public sealed class TemplateEditForm : FrmStandart
         {
         DodajValidatory();
 
-        Text = EnumHelper.cj(RecordKind.ImportTemplate) + " w hurtowni danych";
+        Text = EnumHelper.Opis(RecordKind.ImportTemplate) + " w hurtowni danych";
         // zasilam grida
-        GridLoader.my(gridKolumny1, _IdEdytowanegoRekordu, GridKind.ImportKolumny); // definicje kolumn
-        GridLoader.my(gridKolumny2, _IdEdytowanegoRekordu, GridKind.ImportWiersze); // definiacje rzędów
+        GridLoader.Load(gridKolumny1, _IdEdytowanegoRekordu, GridKind.ImportKolumny); // definicje kolumn
+        GridLoader.Load(gridKolumny2, _IdEdytowanegoRekordu, GridKind.ImportWiersze); // definiacje rzędów
 
         //tworze wiersze jeżeli nowy sablon ustawiamy dwa wiersze
         DataTable dt1;
@@ -365,23 +365,23 @@ public sealed class TemplateEditForm : FrmStandart
             case EditMode.NowyRekord:
 
                 Text += "Dodaj";
-                Icon = Icons.ol();
+                Icon = Icons.Add();
 
                 // kolumny 
                 dt1 = gridKolumny1.DataSource as DataTable;
                 dr = dt1.NewRow();
-                dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] = 1;
+                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = 1;
                 dt1.Rows.Add(dr);
 
                 dt2 = gridKolumny2.DataSource as DataTable;
 
                 // dwie kolumny wiersze
                 dr = dt2.NewRow();
-                dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] = 5;
+                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = 5;
                 dt2.Rows.Add(dr);
 
                 dr = dt2.NewRow();
-                dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] = 2;
+                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = 2;
                 dt2.Rows.Add(dr);
 
                 break;
@@ -391,12 +391,12 @@ public sealed class TemplateEditForm : FrmStandart
                 if (_TypFormatki == EditMode.EdycjaRekordu)
                     {
                     Text += "Edytuj";
-                    Icon = Icons.oq();
+                    Icon = Icons.Edit();
                     }
                 else
                     {
                     Text += "Kopiuj";
-                    Icon = Icons.os();
+                    Icon = Icons.Copy();
                     // usuwam idki --
                     foreach (DataRow drI in ((DataTable) gridKolumny1.DataSource).Rows)
                         drI[("Id")] = 0;
@@ -441,14 +441,14 @@ public sealed class TemplateEditForm : FrmStandart
                         case EditMode.Kopiowanie:
                             strSQL = @"INSERT INTO " + (RecordKind.ImportTemplate) + @" 
                                    (" + ColumnNames.TemplateColumns.SiNazwa + @", " + ColumnNames.TemplateColumns.SiTypDok + @") 
-                                   VALUES (" + StringUtils.s(NameEdit.Text) + @", " + cbTyp.EditValue + @") ";
+                                   VALUES (" + StringUtils.SqlLiteral(NameEdit.Text) + @", " + cbTyp.EditValue + @") ";
 
                             operacjaWykonana = MsSqlU.ExeCom(strSQL);
                             break;
 
                         case EditMode.EdycjaRekordu:
                             strSQL = @"UPDATE " + (RecordKind.ImportTemplate) + @" 
-                                   SET " + ColumnNames.TemplateColumns.SiNazwa + @" = " + StringUtils.s(NameEdit.Text) + @", " +
+                                   SET " + ColumnNames.TemplateColumns.SiNazwa + @" = " + StringUtils.SqlLiteral(NameEdit.Text) + @", " +
                                      ColumnNames.TemplateColumns.SiTypDok + @" = " + cbTyp.EditValue + @"
                                    WHERE " + ColumnNames.TemplateColumns.SiId + @" = " + _IdEdytowanegoRekordu;
 
@@ -513,7 +513,7 @@ public sealed class TemplateEditForm : FrmStandart
                     // nowy wiersz
                     strSQL = @"INSERT INTO " + (RecordKind.Zzzqa_Mgi_SzabImpItem) + @"
                                        (" + ColumnNames.ItemColumns.SiiIdSzablonu + @", " + ColumnNames.ItemColumns.SiiIdDzialu + @", " + ColumnNames.ItemColumns.SiiIdPola + @", " + ColumnNames.ItemColumns.SiiCol1 + @", " + ColumnNames.ItemColumns.SiiRow1 + @")
-                                       VALUES (" + _IdEdytowanegoRekordu + @", " + (int) idDzialu + @", " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] + @", " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1)] + @", " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)] + @")";
+                                       VALUES (" + _IdEdytowanegoRekordu + @", " + (int) idDzialu + @", " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] + @", " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1)] + @", " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)] + @")";
 
                     if (!MsSqlU.ExeCom(strSQL)) return false;
                     }
@@ -521,9 +521,9 @@ public sealed class TemplateEditForm : FrmStandart
                     {
                     // aktualizacja
                     strSQL = @"UPDATE " + (RecordKind.Zzzqa_Mgi_SzabImpItem) + @"
-                                       SET " + ColumnNames.ItemColumns.SiiIdPola + @" = " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] + @",
-                                            " + ColumnNames.ItemColumns.SiiCol1 + @" = " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1)] + @",
-                                            " + ColumnNames.ItemColumns.SiiRow1 + @" = " + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)] + @"
+                                       SET " + ColumnNames.ItemColumns.SiiIdPola + @" = " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] + @",
+                                            " + ColumnNames.ItemColumns.SiiCol1 + @" = " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1)] + @",
+                                            " + ColumnNames.ItemColumns.SiiRow1 + @" = " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)] + @"
                                        WHERE " + ColumnNames.ItemColumns.SiiId + @" = " + dr[("Id")];
 
                     if (!MsSqlU.ExeCom(strSQL)) return false;
@@ -559,14 +559,14 @@ public sealed class TemplateEditForm : FrmStandart
 
         if (valid)
             {
-            DataRow[] drCenaZ = dt.Select(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola) + "=" + 35); // 35 cena zakupu
+            DataRow[] drCenaZ = dt.Select(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + 35); // 35 cena zakupu
             if (drCenaZ.Length > 0)
                 {
-                DataRow[] drNazwa = dt.Select(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola) + "=" + 30);
+                DataRow[] drNazwa = dt.Select(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + 30);
                 if (drNazwa.Length == 0)
                     {
                     valid = false;
-                    drCenaZ[0].SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola), "Jeżeli występuje kolumna Cena zakupu to musi być kolumna nazwa towaru.");
+                    drCenaZ[0].SetColumnError(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola), "Jeżeli występuje kolumna Cena zakupu to musi być kolumna nazwa towaru.");
                     }
                 }
             }
@@ -580,28 +580,28 @@ public sealed class TemplateEditForm : FrmStandart
         dr.ClearErrors();
 
         // idPola nie może być pusty
-        if ((int)dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] == 0)
+        if ((int)dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] == 0)
             {
             valid = false;
-            dr.SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola), "Wybierz pole dla kolumny.");
+            dr.SetColumnError(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola), "Wybierz pole dla kolumny.");
             }
 
         // sprawdzam czy nie ma powielonych wartości
         else
             {
-            string stringFilter = ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola) + "=" + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)];
+            string stringFilter = ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)];
 
             DataRow[] drid = dr.Table.Select(stringFilter);
             if (drid.Length > 1)
                 {
                 valid = false;
-                dr.SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola), "Powielone wystąpienie dla kolumny.");
+                dr.SetColumnError(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola), "Powielone wystąpienie dla kolumny.");
                 }
 
             // sprawdzam czy nie ma powielonego literka w excell
             if (valid)
                 {
-                stringFilter = ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1) + "=" + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1)];
+                stringFilter = ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1) + "=" + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1)];
                 drid = dr.Table.Select(stringFilter);
 
                 if (drid.Length > 1)
@@ -609,12 +609,12 @@ public sealed class TemplateEditForm : FrmStandart
                     // sprawdzam czy wiersz tez obowiązkowy
                     DataTable dtt = drid.CopyToDataTable();
 
-                    stringFilter = ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1) + "=" + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)];
+                    stringFilter = ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1) + "=" + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)];
                     drid = dtt.Select(stringFilter);
                     if (drid.Length > 1)
                         {
                         valid = false;
-                        dr.SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1), "Powielone wystąpienie dla odczytu z excela.");
+                        dr.SetColumnError(ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1), "Powielone wystąpienie dla odczytu z excela.");
                         }
                     }
                 }
@@ -630,33 +630,33 @@ public sealed class TemplateEditForm : FrmStandart
         dr.ClearErrors();
 
         // idPola nie może być pusty
-        if ((int)dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)] == 0)
+        if ((int)dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] == 0)
             {
             valid = false;
-            dr.SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola), "Wybierz pole dla kolumny.");
+            dr.SetColumnError(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola), "Wybierz pole dla kolumny.");
             }
 
         // sprawdzam czy nie ma powielonych wartości
         else
             {
-            string stringFilter = (ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola) + "=" + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)]);
+            string stringFilter = (ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)]);
             DataRow[] drid = dr.Table.Select(stringFilter);
             if (drid.Length > 1)
                 {
                 valid = false;
-                dr.SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola), "Powielone wystąpienie dla kolumny.");
+                dr.SetColumnError(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola), "Powielone wystąpienie dla kolumny.");
                 }
 
             // sprawdzam czy nie ma powielonego literka w excell
             if (valid)
                 {
-                stringFilter = ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1) + "=" + dr[ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1)];
+                stringFilter = ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1) + "=" + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1)];
                 drid = dr.Table.Select(stringFilter);
 
                 if (drid.Length > 1)
                     {
                     valid = false;
-                    dr.SetColumnError(ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1), "Powielone wystąpienie dla odczytu z excela.");
+                    dr.SetColumnError(ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1), "Powielone wystąpienie dla odczytu z excela.");
                     }
                 }
             }
@@ -683,7 +683,7 @@ public sealed class TemplateEditForm : FrmStandart
         {
         try
             {
-            eDzialKontrahent idPola = (eDzialKontrahent) gvKolumny1.GetFocusedRowCellValue(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola));
+            eDzialKontrahent idPola = (eDzialKontrahent) gvKolumny1.GetFocusedRowCellValue(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola));
 
             if (idPola != eDzialKontrahent.Symbol)
                 {
@@ -706,7 +706,7 @@ public sealed class TemplateEditForm : FrmStandart
             DataTable dt = gridKolumny2.DataSource as DataTable;
 
             if (dt.Rows.Count > 1)
-                dt.Rows[dt.Rows.Count - 1][ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)] = dt.Rows[dt.Rows.Count - 2][ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)];
+                dt.Rows[dt.Rows.Count - 1][ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)] = dt.Rows[dt.Rows.Count - 2][ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)];
             }
         catch (Exception ex)
             {
@@ -719,7 +719,7 @@ public sealed class TemplateEditForm : FrmStandart
         {
         try
             {
-            eDzialKolumny idPola = (eDzialKolumny) gvKolumny2.GetFocusedRowCellValue(ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola));
+            eDzialKolumny idPola = (eDzialKolumny) gvKolumny2.GetFocusedRowCellValue(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola));
 
             if (idPola != eDzialKolumny.SymbolTowaru && idPola != eDzialKolumny.SymbolMagazyn)
                 {
@@ -755,7 +755,7 @@ public sealed class TemplateEditForm : FrmStandart
                 {
                 string strSQL = @"SELECT " + ColumnNames.TemplateColumns.SiId +
                                 @" From " + RecordKind.ImportTemplate +
-                                @" WHERE " + ColumnNames.TemplateColumns.SiNazwa + @" = " + StringUtils.s(control.Text) +
+                                @" WHERE " + ColumnNames.TemplateColumns.SiNazwa + @" = " + StringUtils.SqlLiteral(control.Text) +
                                 @" AND " + ColumnNames.TemplateColumns.SiId + @" <> " + _Id;
 
                 DataTable dt = MsSqlU.ExeComToDataTable(strSQL);

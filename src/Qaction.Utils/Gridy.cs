@@ -36,15 +36,15 @@ namespace Qaction.Utils
         /// 0 for a new row), SiiIdPola, SiiCol1 and SiiRow1, and lets the field column offer the
         /// section's fields by caption.
         /// </summary>
-        public static void my(GridPodstawowy grid, int idSzablonu, GridKind dzial)
+        public static void Load(GridPodstawowy grid, int idSzablonu, GridKind dzial)
         {
             DataTable zapisane = MsSqlU.ExeComToDataTable(
                 "SELECT SiiId, SiiIdPola, SiiCol1, SiiRow1 FROM Zzzqa_Mgi_SzabImpItem" +
                 " WHERE SiiIdSzablonu = @p0 AND SiiIdDzialu = @p1 ORDER BY SiiId", idSzablonu, (int)dzial);
 
             var tabela = new DataTable();
-            foreach (string kolumna in new[] { "Id", ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola),
-                         ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1), ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1) })
+            foreach (string kolumna in new[] { "Id", ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola),
+                         ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1), ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1) })
                 tabela.Columns.Add(kolumna, typeof(int)).DefaultValue = 0;
             foreach (DataRow wiersz in zapisane.Rows)
                 tabela.Rows.Add(wiersz.ItemArray);
@@ -53,13 +53,13 @@ namespace Qaction.Utils
 
             GridView widok = grid.MainView;
             widok.Columns["Id"].Visible = false;
-            widok.Columns[ColumnNames.oe(ColumnNames.ItemColumns.SiiCol1)].Caption = "Kolumna";
-            widok.Columns[ColumnNames.oe(ColumnNames.ItemColumns.SiiRow1)].Caption = "Wiersz";
+            widok.Columns[ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1)].Caption = "Kolumna";
+            widok.Columns[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)].Caption = "Wiersz";
             var pola = new RepositoryItemImageComboBox();
             foreach (Enum pole in Enum.GetValues(dzial == GridKind.ImportKolumny ? typeof(eDzialKontrahent) : typeof(eDzialKolumny)))
-                pola.Items.Add(new ImageComboBoxItem(enu.cj(pole), Convert.ToInt32(pole), -1));
-            widok.Columns[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)].Caption = "Pole";
-            widok.Columns[ColumnNames.oe(ColumnNames.ItemColumns.SiiIdPola)].ColumnEdit = pola;
+                pola.Items.Add(new ImageComboBoxItem(EnumU.Opis(pole), Convert.ToInt32(pole), -1));
+            widok.Columns[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)].Caption = "Pole";
+            widok.Columns[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)].ColumnEdit = pola;
         }
     }
 

@@ -16,10 +16,10 @@ namespace Qaction.Utils
     }
 
     /// <summary>Enum helpers.</summary>
-    public class enu
+    public class EnumU
     {
         /// <summary>The caption of an enum value: its Description attribute where it has one, else its name.</summary>
-        public static string cj(Enum wartosc)
+        public static string Opis(Enum wartosc)
         {
             FieldInfo pole = wartosc.GetType().GetField(wartosc.ToString());
             var opis = pole == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(pole, typeof(DescriptionAttribute));
@@ -30,7 +30,7 @@ namespace Qaction.Utils
     /// <summary>Text as an SQL string literal.</summary>
     public static class StringUtils
     {
-        public static string s(string tekst)
+        public static string SqlLiteral(string tekst)
         {
             return "'" + (tekst ?? string.Empty).Replace("'", "''") + "'";
         }
@@ -62,11 +62,11 @@ namespace Qaction.Utils
     /// <summary>The add, edit and copy icons; their art is missing, so each is a blank placeholder.</summary>
     public static class Icons
     {
-        public static Icon ol() { return Pusta(); }
+        public static Icon Add() { return Pusta(); }
 
-        public static Icon oq() { return Pusta(); }
+        public static Icon Edit() { return Pusta(); }
 
-        public static Icon os() { return Pusta(); }
+        public static Icon Copy() { return Pusta(); }
 
         private static Icon Pusta()
         {
