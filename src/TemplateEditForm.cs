@@ -56,7 +56,7 @@ public sealed class TemplateEditForm : FrmStandart
         // zasilam combo itemami
         foreach (DocumentType eTyp in Enum.GetValues(typeof (DocumentType)))
             cbTyp.Properties.Items.Add(new DevExpress.XtraEditors.Controls.ImageComboBoxItem(EnumHelper.Opis(eTyp), (int) eTyp, -1));
-        cbTyp.EditValue = 0;
+        cbTyp.EditValue = (int) DocumentType.NieWybrano;
         }
 
     // konstruktor
@@ -370,18 +370,18 @@ public sealed class TemplateEditForm : FrmStandart
                 // kolumny 
                 dt1 = gridKolumny1.DataSource as DataTable;
                 dr = dt1.NewRow();
-                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = 1;
+                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = (int) eDzialKontrahent.Symbol;
                 dt1.Rows.Add(dr);
 
                 dt2 = gridKolumny2.DataSource as DataTable;
 
                 // dwie kolumny wiersze
                 dr = dt2.NewRow();
-                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = 5;
+                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = (int) eDzialKolumny.SymbolTowaru;
                 dt2.Rows.Add(dr);
 
                 dr = dt2.NewRow();
-                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = 2;
+                dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] = (int) eDzialKolumny.SymbolMagazyn;
                 dt2.Rows.Add(dr);
 
                 break;
@@ -559,10 +559,10 @@ public sealed class TemplateEditForm : FrmStandart
 
         if (valid)
             {
-            DataRow[] drCenaZ = dt.Select(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + 35); // 35 cena zakupu
+            DataRow[] drCenaZ = dt.Select(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + (int) eDzialKolumny.CenaZakupu);
             if (drCenaZ.Length > 0)
                 {
-                DataRow[] drNazwa = dt.Select(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + 30);
+                DataRow[] drNazwa = dt.Select(ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + (int) eDzialKolumny.NazwaTowaru);
                 if (drNazwa.Length == 0)
                     {
                     valid = false;
