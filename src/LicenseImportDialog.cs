@@ -14,7 +14,7 @@ using DevExpress.XtraGrid.Views.Grid;
 public sealed class LicenseImportDialog : Qaction.Utils.FrmStandart
 {
     LabelControl labelControl2;
-    private System.ComponentModel.IContainer components1 = null;
+    private System.ComponentModel.IContainer components = null;
 
     public LicenseImportDialog(string zapytanie)
     {
@@ -31,9 +31,9 @@ public sealed class LicenseImportDialog : Qaction.Utils.FrmStandart
     {
         if (disposing)
         {
-            if (components1 != null)
+            if (components != null)
             {
-                components1.Dispose();
+                components.Dispose();
             }
         }
         base.Dispose(disposing);

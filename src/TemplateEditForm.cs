@@ -51,7 +51,7 @@ public sealed class TemplateEditForm : FrmStandart
         gvKolumny2.ColumnPanelRowHeight = 20;
         gvKolumny2.FooterPanelHeight = 20;
 
-        gvKolumny2.CellValueChanged += SzablonImportu_CellValueChanged;
+        gvKolumny2.CellValueChanged += gvKolumny2_CellValueChanged;
 
         // zasilam combo itemami
         foreach (DocumentType eTyp in Enum.GetValues(typeof (DocumentType)))
@@ -315,7 +315,7 @@ public sealed class TemplateEditForm : FrmStandart
 
         }
 
-    private void SzablonImportu_CellValueChanged(object sender, DevExpress.XtraGrid.Views.Base.CellValueChangedEventArgs e)
+    private void gvKolumny2_CellValueChanged(object sender, DevExpress.XtraGrid.Views.Base.CellValueChangedEventArgs e)
         {
         try
             {
