@@ -399,10 +399,10 @@ public sealed class TemplateEditForm : FrmStandart
                     Icon = Icons.Copy();
                     // usuwam idki --
                     foreach (DataRow drI in ((DataTable) gridKolumny1.DataSource).Rows)
-                        drI[("Id")] = 0;
+                        drI["Id"] = 0;
 
                     foreach (DataRow drI in ((DataTable) gridKolumny2.DataSource).Rows)
-                        drI[("Id")] = 0;
+                        drI["Id"] = 0;
                     }
 
                 strSQL = @"SELECT * FROM " + RecordKind.ImportTemplate +
@@ -439,7 +439,7 @@ public sealed class TemplateEditForm : FrmStandart
                         {
                         case EditMode.NowyRekord:
                         case EditMode.Kopiowanie:
-                            strSQL = @"INSERT INTO " + (RecordKind.ImportTemplate) + @" 
+                            strSQL = @"INSERT INTO " + RecordKind.ImportTemplate + @" 
                                    (" + ColumnNames.TemplateColumns.SiNazwa + @", " + ColumnNames.TemplateColumns.SiTypDok + @") 
                                    VALUES (" + StringUtils.SqlLiteral(NameEdit.Text) + @", " + cbTyp.EditValue + @") ";
 
@@ -447,7 +447,7 @@ public sealed class TemplateEditForm : FrmStandart
                             break;
 
                         case EditMode.EdycjaRekordu:
-                            strSQL = @"UPDATE " + (RecordKind.ImportTemplate) + @" 
+                            strSQL = @"UPDATE " + RecordKind.ImportTemplate + @" 
                                    SET " + ColumnNames.TemplateColumns.SiNazwa + @" = " + StringUtils.SqlLiteral(NameEdit.Text) + @", " +
                                      ColumnNames.TemplateColumns.SiTypDok + @" = " + cbTyp.EditValue + @"
                                    WHERE " + ColumnNames.TemplateColumns.SiId + @" = " + _IdEdytowanegoRekordu;
@@ -491,14 +491,14 @@ public sealed class TemplateEditForm : FrmStandart
         try
             {
             // usuwam
-            string strSQL = @"DELETE FROM " + (RecordKind.Zzzqa_Mgi_SzabImpItem) + @"
+            string strSQL = @"DELETE FROM " + RecordKind.Zzzqa_Mgi_SzabImpItem + @"
                                    WHERE " + ColumnNames.ItemColumns.SiiIdSzablonu + @" = " + _IdEdytowanegoRekordu + @" AND
                                          " + ColumnNames.ItemColumns.SiiIdDzialu + @" = " + (int) idDzialu + @" AND
                                          " + ColumnNames.ItemColumns.SiiId + @" NOT IN ( 0";
 
             foreach (DataRow dr in ((DataTable) grid.DataSource).Rows)
                 {
-                strSQL += ", " + dr[("Id")];
+                strSQL += ", " + dr["Id"];
                 }
 
             strSQL += " ) ";
@@ -508,10 +508,10 @@ public sealed class TemplateEditForm : FrmStandart
             // aktualizuje
             foreach (DataRow dr in ((DataTable) grid.DataSource).Rows)
                 {
-                if ((int) dr[("Id")] == 0)
+                if ((int) dr["Id"] == 0)
                     {
                     // nowy wiersz
-                    strSQL = @"INSERT INTO " + (RecordKind.Zzzqa_Mgi_SzabImpItem) + @"
+                    strSQL = @"INSERT INTO " + RecordKind.Zzzqa_Mgi_SzabImpItem + @"
                                        (" + ColumnNames.ItemColumns.SiiIdSzablonu + @", " + ColumnNames.ItemColumns.SiiIdDzialu + @", " + ColumnNames.ItemColumns.SiiIdPola + @", " + ColumnNames.ItemColumns.SiiCol1 + @", " + ColumnNames.ItemColumns.SiiRow1 + @")
                                        VALUES (" + _IdEdytowanegoRekordu + @", " + (int) idDzialu + @", " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] + @", " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1)] + @", " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)] + @")";
 
@@ -520,11 +520,11 @@ public sealed class TemplateEditForm : FrmStandart
                 else
                     {
                     // aktualizacja
-                    strSQL = @"UPDATE " + (RecordKind.Zzzqa_Mgi_SzabImpItem) + @"
+                    strSQL = @"UPDATE " + RecordKind.Zzzqa_Mgi_SzabImpItem + @"
                                        SET " + ColumnNames.ItemColumns.SiiIdPola + @" = " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)] + @",
                                             " + ColumnNames.ItemColumns.SiiCol1 + @" = " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiCol1)] + @",
                                             " + ColumnNames.ItemColumns.SiiRow1 + @" = " + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiRow1)] + @"
-                                       WHERE " + ColumnNames.ItemColumns.SiiId + @" = " + dr[("Id")];
+                                       WHERE " + ColumnNames.ItemColumns.SiiId + @" = " + dr["Id"];
 
                     if (!MsSqlU.ExeCom(strSQL)) return false;
                     }
@@ -639,7 +639,7 @@ public sealed class TemplateEditForm : FrmStandart
         // sprawdzam czy nie ma powielonych wartości
         else
             {
-            string stringFilter = (ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)]);
+            string stringFilter = ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola) + "=" + dr[ColumnNames.Name(ColumnNames.ItemColumns.SiiIdPola)];
             DataRow[] drid = dr.Table.Select(stringFilter);
             if (drid.Length > 1)
                 {
